@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Zenrolor.Action.Base;
 using Zenrolor.Basic;
+using Zenrolor.Codd.Session;
 using Zenrolor.Controls.Base;
 
 namespace Zenrolor.Action.Default.Purview

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Text;
 using Zenrolor.Action.Base;
 using Zenrolor.Codd.Session;
-using Zenrolor.Gui.Toolbar;
 using ICSharpCode.Core;
 
 namespace Zenrolor.Action.Default.Purview

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Zenrolor.Action.Base;
 using Zenrolor.Codd.Session;
-using Zenrolor.Gui.Toolbar;
 using ICSharpCode.Core;
 
 namespace Zenrolor.Action.Default.Purview

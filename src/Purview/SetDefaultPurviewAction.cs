@@ -3,7 +3,6 @@ using System.Data;
 using System.Windows.Forms;
 using Zenrolor.Action.Base;
 using Zenrolor.Codd.Session;
-using Zenrolor.Gui.Toolbar;
 using ICSharpCode.Core;
 using System.Linq;
 

@@ -18,7 +18,7 @@ namespace Zenrolor.Action.Default.Tools
             try
             {
                 ProcessStartInfo processInfo = new ProcessStartInfo();
-                processInfo.FileName = "calc.exe ";
+                processInfo.FileName = "calc.exe";
                 System.Diagnostics.Process p = System.Diagnostics.Process.Start(processInfo);
             }
             catch (Exception e)

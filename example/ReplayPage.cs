@@ -13,8 +13,10 @@ namespace Zenrolor.Example
         public ReplayPage()
         {
             FlowLayoutPanel bar = new FlowLayoutPanel { Dock = DockStyle.Fill };
+            bar.Controls.Add(new Label { Text = "开始", AutoSize = true });
             bar.Controls.Add(new MCDateTimePicker { Name = "StartDate", Format = DateTimePickerFormat.Short, Width = 110 });
             bar.Controls.Add(new MCDateTimePicker { Name = "StartTime", Format = DateTimePickerFormat.Time, ShowUpDown = true, Width = 90 });
+            bar.Controls.Add(new Label { Text = "结束", AutoSize = true });
             bar.Controls.Add(new MCDateTimePicker { Name = "EndDate", Format = DateTimePickerFormat.Short, Width = 110 });
             bar.Controls.Add(new MCDateTimePicker { Name = "EndTime", Format = DateTimePickerFormat.Time, ShowUpDown = true, Width = 90 });
             ActionChain.AddButton(bar, "btnReplay", "2倍速回放", () => new IAction[] { new EquipReadDataSpeed() }, "2");

@@ -59,9 +59,8 @@ namespace Zenrolor.Action.Default.SynchroData
                 endPoint = "["+sourceItem.Server+"].";
             }
             
-            // BasMaterial is truncated first, yet the insert joins that same BasMaterial table.
-            // The rows selected therefore depend on what remains in it after the truncate within
-            // this transaction.
+            // The local BasMaterial is truncated first, then refilled from the server database's
+            // BasMaterial joined with its recipe weights.
             strSql.AppendFormat("BEGIN TRAN"
                                     + @"
                                         truncate table   BasMaterial 
@@ -69,7 +68,7 @@ namespace Zenrolor.Action.Default.SynchroData
                                         (MaterialCode, MajorTypeID, MinorTypeID, RubCode, MaterialName, StaticClass
                                          , IsEqualMaterial, IsPutJar, ERPCode, Remark, DeleteFlag)
                                         select distinct PmtRecipeWeight.MaterialCode, MajorTypeID, MinorTypeID, RubCode, PmtRecipeWeight.MaterialName, StaticClass, IsEqualMaterial, IsPutJar, ERPCode, Remark, DeleteFlag
-                                         from {0}[{1}].DBO.PmtRecipeWeight,BasMaterial where PmtRecipeWeight.RecipeEquipCode=@RecipeEquipCode
+                                         from {0}[{1}].DBO.PmtRecipeWeight,{0}[{1}].DBO.BasMaterial where PmtRecipeWeight.RecipeEquipCode=@RecipeEquipCode
                                          and PmtRecipeWeight.MaterialCode=BasMaterial.MaterialCode
                                      IF @@ERROR<>0
 		                                    ROLLBACK TRAN

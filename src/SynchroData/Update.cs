@@ -186,9 +186,8 @@ namespace Zenrolor.Action.Default.SynchroData
                     }
                     else
                     {
-                        // This branch runs when no row is selected and still indexes
-                        // SelectedRows[0].
-                        this.Index = dg.SelectedRows[0].Index;
+                        // With no row selected, the first row is stored.
+                        this.Index = 0;
                     }
                 }
             }

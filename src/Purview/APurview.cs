@@ -1,20 +1,18 @@
 namespace Zenrolor.Action.Default.Purview
 {
     /// <summary>
-    /// A permission shown as a node of the permission tree: its ObjID, name, text and type.
+    /// A permission shown as a node of the permission tree: its ObjID, text and type.
     /// </summary>
     public abstract class APurview
     {
-        protected APurview(string objID, string purviewName, string purviewText, string purviewType)
+        protected APurview(string objID, string purviewText, string purviewType)
         {
             ObjID = objID;
-            PurviewName = purviewName;
             PurviewText = purviewText;
             PurviewType = purviewType;
         }
 
         public string ObjID { get; private set; }
-        public string PurviewName { get; private set; }
         public string PurviewText { get; private set; }
         public string PurviewType { get; private set; }
     }

@@ -6,6 +6,6 @@ namespace Zenrolor.Action.Default.Purview
     public class FormPurview : APurview
     {
         public FormPurview(string objID, string formName, string formText, string formType)
-            : base(objID, formName, formText, formType) { }
+            : base(objID, formText, formType) { }
     }
 }

@@ -6,6 +6,6 @@ namespace Zenrolor.Action.Default.Purview
     public class FunctionPurview : APurview
     {
         public FunctionPurview(string objID, string functionName, string functionText, string functionType)
-            : base(objID, functionName, functionText, functionType) { }
+            : base(objID, functionText, functionType) { }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's data-source registry, read from HostSettings.
+// Stand-in for the host's data-source registry, read from HostSettings, and for the user logged in.
 namespace Zenrolor.Basic
 {
     public class DataSourceFactory

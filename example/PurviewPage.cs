@@ -29,7 +29,7 @@ namespace Zenrolor.Example
             Controls.Add(bar);
 
             cmbRole.SelectedIndexChanged += (sender, e) => ActionChain.Run(sender, null, new InitPurview());
-            Load += (sender, e) => ActionChain.Run(this, null, new BindRole(), new LoadFormPurview(), new LoadFunctionPurview());
+            Load += (sender, e) => ActionChain.Run(this, null, new LoadFormPurview(), new LoadFunctionPurview(), new BindRole());
         }
     }
 }

@@ -53,6 +53,8 @@ namespace Zenrolor.Tests
             {
                 TreeView tree = Find<TreeView>(form, "tvPurview");
                 ComboBox roles = Find<ComboBox>(form, "cmbRole");
+                Assert.Equal(1L, roles.SelectedValue);
+                Assert.Equal(new[] { "B1", "B2" }, Ticked(tree.Nodes));
                 Choose(roles, 2);
                 Assert.Equal(new[] { "B2" }, Ticked(tree.Nodes));
                 Choose(roles, 1);
@@ -63,15 +65,18 @@ namespace Zenrolor.Tests
         }
 
         [Fact]
-        public void SelectAllAndClearTickAndUntickTheFormNodes()
+        public void SelectAllAndClearTickAndUntickFormsWithTheirButtons()
         {
             using (MainForm form = ShowPage())
             {
                 TreeView tree = Find<TreeView>(form, "tvPurview");
-                Find<Button>(form, "btnSelectAll").PerformClick();
-                Assert.Equal(new[] { "M1" }, Ticked(tree.Nodes));
+                Choose(Find<ComboBox>(form, "cmbRole"), 2);
                 Find<Button>(form, "btnClearSelect").PerformClick();
                 Assert.Empty(Ticked(tree.Nodes));
+                Find<Button>(form, "btnSelectAll").PerformClick();
+                Assert.Equal(new[] { "M1", "B1", "B2" }, Ticked(tree.Nodes));
+                Find<Button>(form, "btnSaveDefault").PerformClick();
+                Assert.Equal(new[] { "B1", "B2", "M1" }, Defaults());
             }
         }
 
@@ -82,14 +87,13 @@ namespace Zenrolor.Tests
             {
                 TreeView tree = Find<TreeView>(form, "tvPurview");
                 tree.Nodes["M1"].Checked = true;
-                tree.Nodes["M1"].Nodes["B1"].Checked = true;
                 Find<Button>(form, "btnSaveDefault").PerformClick();
                 Find<Button>(form, "btnSaveDefault").PerformClick();
-                Assert.Equal(new[] { "B1", "M1" }, Defaults());
+                Assert.Equal(new[] { "B1", "B2", "M1" }, Defaults());
 
                 tree.Nodes["M1"].Nodes["B1"].Checked = false;
                 Find<Button>(form, "btnSaveDefault").PerformClick();
-                Assert.Equal(new[] { "M1" }, Defaults());
+                Assert.Equal(new[] { "B2", "M1" }, Defaults());
             }
         }
 

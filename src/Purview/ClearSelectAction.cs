@@ -30,10 +30,14 @@ namespace Zenrolor.Action.Default.Purview
 
             if (tree != null)
             {
-                // Only top-level nodes are unchecked; child nodes keep their check state.
+                // Each form node and the button nodes under it are unchecked.
                 foreach (System.Windows.Forms.TreeNode node in tree.Nodes)
                 {
                     node.Checked = false;
+                    foreach (System.Windows.Forms.TreeNode child in node.Nodes)
+                    {
+                        child.Checked = false;
+                    }
                 }
             }
             

@@ -28,10 +28,14 @@ namespace Zenrolor.Action.Default.Purview
             TreeView treeView = (TreeView)mctree.BaseControl;
             if (treeView != null)
             {
-                // Only the root nodes are set here. Child nodes are not visited by this loop.
+                // Each form node and the button nodes under it are ticked.
                 foreach (TreeNode item in treeView.Nodes)
                 {
                     item.Checked = true;
+                    foreach (TreeNode child in item.Nodes)
+                    {
+                        child.Checked = true;
+                    }
                 }
             }
         }

@@ -15,7 +15,7 @@ namespace Zenrolor.Tests
         {
             Start();
             Execute("INSERT INTO BasRole (ObjID, RoleName, DeleteFlag) VALUES (2, '班长', '0'), (3, '停用', '1');"
-                + "INSERT INTO BasRolePurview (RoleID, PurviewID, PurviewType) VALUES (2, 2, 'B');");
+                + "INSERT INTO BasRolePurview (RoleID, PurviewID, PurviewType) VALUES (2, 2, 'B'), (2, 1, 'M');");
             return Show("权限管理");
         }
 
@@ -56,11 +56,11 @@ namespace Zenrolor.Tests
                 Assert.Equal(1L, roles.SelectedValue);
                 Assert.Equal(new[] { "B1", "B2" }, Ticked(tree.Nodes));
                 Choose(roles, 2);
-                Assert.Equal(new[] { "B2" }, Ticked(tree.Nodes));
+                Assert.Equal(new[] { "M1", "B2" }, Ticked(tree.Nodes));
                 Choose(roles, 1);
                 Assert.Equal(new[] { "B1", "B2" }, Ticked(tree.Nodes));
                 Choose(roles, 2);
-                Assert.Equal(new[] { "B2" }, Ticked(tree.Nodes));
+                Assert.Equal(new[] { "M1", "B2" }, Ticked(tree.Nodes));
             }
         }
 
@@ -107,11 +107,11 @@ namespace Zenrolor.Tests
         {
             using (MainForm form = ShowPage())
             {
-                Execute("INSERT INTO BasDefaultPurview (PurviewID, PurviewType) VALUES (2, 'B')");
+                Execute("INSERT INTO BasDefaultPurview (PurviewID, PurviewType) VALUES (2, 'B'), (1, 'M')");
                 TreeView tree = Find<TreeView>(form, "tvPurview");
                 tree.Nodes["M1"].Nodes["B1"].Checked = true;
                 Find<Button>(form, "btnSetDefault").PerformClick();
-                Assert.Equal(new[] { "B2" }, Ticked(tree.Nodes));
+                Assert.Equal(new[] { "M1", "B2" }, Ticked(tree.Nodes));
             }
         }
 

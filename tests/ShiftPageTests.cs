@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using Zenrolor.Action.Default.SynchroData;
+using Zenrolor.Controls.Base;
 using Zenrolor.Example;
 using static Zenrolor.Tests.TestHost;
 
@@ -110,6 +111,20 @@ namespace Zenrolor.Tests
                 Box(form, "txtShiftName").Text = "不改";
                 Dialogs(() => Click(form, "btnUpdate"), No);
                 Assert.Equal(new[] { "早班", "中班二", "夜班" }, Shifts());
+            }
+        }
+
+        [Fact]
+        public void UpdateWritesNoQueryOnlyField()
+        {
+            Start();
+            using (MainForm form = Show("班次维护"))
+            {
+                SelectOnly(form, 1);
+                ((IBaseControl)Box(form, "txtUseFlag")).DbOptionType = DbOptionTypes.Query;
+                Box(form, "txtUseFlag").Text = "0";
+                Dialogs(() => Click(form, "btnUpdate"), Yes);
+                Assert.Equal("1", Query("SELECT UseFlag FROM PptShift WHERE ObjID=2").Rows[0][0]);
             }
         }
 

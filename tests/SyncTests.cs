@@ -43,6 +43,33 @@ namespace Zenrolor.Tests
         }
 
         [Fact]
+        public void ClassAndShiftSyncKeepTheLocalRowsWhenAServerRowFailsOrCannotBeRead()
+        {
+            Start();
+            Execute("CREATE UNIQUE INDEX ClassNames ON PptClass (ClassName); INSERT INTO PptClass VALUES (3, '丙班', '1');"
+                + "CREATE UNIQUE INDEX ShiftNames ON PptShift (ShiftName); INSERT INTO PptShift VALUES (4, '白班', '1');");
+            Execute("INSERT INTO PptClass VALUES (3, '甲班', '0'); INSERT INTO PptShift VALUES (4, '早班', '0');", MCDbType.LocalServer);
+            string[] before = Rows("SELECT * FROM PptClass UNION ALL SELECT * FROM PptShift");
+            string log;
+            using (MainForm form = Show())
+            {
+                Assert.ThrowsAny<Exception>(() => Find<Button>(form, "btnClassSync").PerformClick());
+                Assert.ThrowsAny<Exception>(() => Find<Button>(form, "btnShiftSync").PerformClick());
+                Assert.Equal(before, Rows("SELECT * FROM PptClass UNION ALL SELECT * FROM PptShift"));
+
+                Execute("DROP TABLE PptClass; CREATE TABLE PptClass (ObjID INTEGER PRIMARY KEY);"
+                    + "DROP TABLE PptShift; CREATE TABLE PptShift (ObjID INTEGER PRIMARY KEY);", MCDbType.LocalServer);
+                log = Log(() =>
+                {
+                    Find<Button>(form, "btnClassSync").PerformClick();
+                    Find<Button>(form, "btnShiftSync").PerformClick();
+                });
+            }
+            Assert.Equal(2, log.Split('\n').Count(line => line.EndsWith("[INFO] " + Text(33))));
+            Assert.Equal(before, Rows("SELECT * FROM PptClass UNION ALL SELECT * FROM PptShift"));
+        }
+
+        [Fact]
         public void MaterialSyncTakesTheServersMaterialsOfThisEquipmentsRecipesOnce()
         {
             Start();

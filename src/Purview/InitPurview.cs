@@ -85,8 +85,7 @@ namespace Zenrolor.Action.Default.Purview
         /// <param name="NodeName"></param>
         private void CheckTreeNode(TreeNodeCollection tnc, string NodeName)
         {
-            // Searches only one level: for a form that has children only its children are
-            // compared, so that form node itself is never checked.
+            // Each form node and the function nodes under it are compared.
             foreach (System.Windows.Forms.TreeNode n in tnc)
             {
                 if (n.Nodes != null && n.Nodes.Count > 0)
@@ -96,12 +95,9 @@ namespace Zenrolor.Action.Default.Purview
                         if (c.Name == NodeName && c.Checked == false) { c.Checked = true; }
                     }
                 }
-                else
+                if (n.Name == NodeName && n.Checked == false)
                 {
-                    if (n.Name == NodeName && n.Checked == false)
-                    {
-                        n.Checked = true;
-                    }
+                    n.Checked = true;
                 }
             }
         }

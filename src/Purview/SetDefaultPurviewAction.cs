@@ -71,8 +71,7 @@ namespace Zenrolor.Action.Default.Purview
         }
 
         /// <summary>
-        /// Searches only root nodes that have no children, plus the direct children of root nodes.
-        /// Names at deeper levels are never matched.
+        /// Searches the root nodes and their direct children, the two levels that the tree has.
         /// </summary>
         private void CheckTreeNode(TreeNodeCollection tnc, string NodeName)
         {
@@ -88,12 +87,9 @@ namespace Zenrolor.Action.Default.Purview
                         }
                     }
                 }
-                else
+                if (item.Name == NodeName && !item.Checked)
                 {
-                    if (item.Name == NodeName && !item.Checked)
-                    {
-                        item.Checked = true;
-                    }
+                    item.Checked = true;
                 }
             }
         }

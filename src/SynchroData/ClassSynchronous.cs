@@ -54,11 +54,17 @@ namespace Zenrolor.Action.Default.SynchroData
 
             sourceDbHelper.CommandText = strSql.ToString();
             DataTable dt = sourceDbHelper.ToDataTable();
+            if (dt == null)
+            {
+                dbAction.LogError("读取服务器班组数据失败...");
+                this.ShowMsg(this.Language(33));//连接服务器数据库失败...
+                return;
+            }
 
             destDbHelper.ClearParameter();
             // Rows are truncated before insert so that old local rows cannot collide with server
             // ObjIDs. IDENTITY_INSERT must be on to write explicit ObjID values.
-            StringBuilder strSqlsql = new StringBuilder("Begin tran " +
+            StringBuilder strSqlsql = new StringBuilder("set xact_abort on Begin tran " +
                                       "truncate table PptClass " +
                                       "set IDENTITY_INSERT PPTCLASS on ");
             // Each row gets its own numbered parameters, so three rows give @ObjID0 through
@@ -71,9 +77,8 @@ namespace Zenrolor.Action.Default.SynchroData
                 destDbHelper.AddParameter("@ClassName" + i.ToString(), dt.Rows[i]["ClassName"].ToString());
                 destDbHelper.AddParameter("@UseFlag" + i.ToString(), dt.Rows[i]["UseFlag"].ToString());
             }
-            // Only the error state of the last statement before the check decides between rollback
-            // and commit. With zero server rows the batch still truncates and commits an empty
-            // table.
+            // XACT_ABORT rolls the whole batch back as soon as any statement fails. With zero server
+            // rows the batch still truncates and commits an empty table.
             strSqlsql.Append(" set IDENTITY_INSERT PPTCLASS OFF; if @@ERROR<>0 rollback tran else commit tran");
 
             destDbHelper.CommandType = CommandType.Text;

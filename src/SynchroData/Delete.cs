@@ -25,7 +25,7 @@ namespace Zenrolor.Action.Default.SynchroData
                 // Sources without a design source or table name are skipped, and so is a source
                 // whose helper cannot be created.
                 if (string.IsNullOrWhiteSpace(item.DesignSource)
-                    || string.IsNullOrWhiteSpace(item.DataTable.ToString()))
+                    || string.IsNullOrWhiteSpace(item.DataTable))
                 {
                     continue;
                 }

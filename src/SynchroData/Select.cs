@@ -32,7 +32,7 @@ namespace Zenrolor.Action.Default.SynchroData
             foreach (DbMCSource item in this.GetAllDbMCSources())
             {
                 if (string.IsNullOrWhiteSpace(item.DesignSource)
-                    || string.IsNullOrWhiteSpace(item.DataTable.ToString()))
+                    || string.IsNullOrWhiteSpace(item.DataTable))
                 {
                     continue;
                 }

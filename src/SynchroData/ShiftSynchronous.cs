@@ -52,11 +52,17 @@ namespace Zenrolor.Action.Default.SynchroData
 
             sourceDbHelper.CommandText = strSql.ToString();
             DataTable dt = sourceDbHelper.ToDataTable();
+            if (dt == null)
+            {
+                dbAction.LogError("读取服务器班次数据失败...");
+                this.ShowMsg(this.Language(33));//连接服务器数据库失败...
+                return;
+            }
 
             destDbHelper.ClearParameter();
             // Truncating before inserting avoids ObjID collisions with local rows. IDENTITY_INSERT
             // is needed because the server ObjID values are written explicitly.
-            StringBuilder strSqlsql = new StringBuilder("Begin tran " +
+            StringBuilder strSqlsql = new StringBuilder("set xact_abort on Begin tran " +
                                       "truncate table PptShift " +
                                       "set IDENTITY_INSERT PptShift on ");
             // Parameter names carry the row index, so row 2 uses @ObjID2, @ShiftName2 and
@@ -68,8 +74,8 @@ namespace Zenrolor.Action.Default.SynchroData
                 destDbHelper.AddParameter("@ShiftName" + i.ToString(), dt.Rows[i]["ShiftName"].ToString());
                 destDbHelper.AddParameter("@UseFlag" + i.ToString(), dt.Rows[i]["UseFlag"].ToString());
             }
-            // @@ERROR reflects only the statement just before it, so this decides commit or
-            // rollback. An empty server table leaves the local table empty after commit.
+            // XACT_ABORT rolls the whole batch back as soon as any statement fails. An empty server
+            // table leaves the local table empty after commit.
             strSqlsql.Append(" set IDENTITY_INSERT PptShift OFF; if @@ERROR<>0 rollback tran else commit tran");
 
             destDbHelper.CommandType = CommandType.Text;

@@ -50,7 +50,7 @@ namespace Zenrolor.Action.Default.SynchroData
                 {
                     // Sources with no design connection or no table name are skipped rather than
                     // treated as an error.
-                    if (string.IsNullOrWhiteSpace(dbs.DesignSource) || string.IsNullOrWhiteSpace(dbs.DataTable.ToString()))
+                    if (string.IsNullOrWhiteSpace(dbs.DesignSource) || string.IsNullOrWhiteSpace(dbs.DataTable))
                     { continue; }
                     string ConnStr = dbs.DesignSource;
                     string ConnDB = dbs.DataTable;
@@ -105,10 +105,8 @@ namespace Zenrolor.Action.Default.SynchroData
                                     && !string.IsNullOrWhiteSpace(inextdbc.DataField)
                                     && !inextdbc.DataField.Equals("ObjID", StringComparison.CurrentCultureIgnoreCase))
                                 {
-                                    // The modify check is made on the key control dbc, not on the
-                                    // field control, so every field of the source is written once
-                                    // the key is editable.
-                                    if (DbOptionTypesIsModify(dbc.BaseControl))
+                                    // Only field controls in a modify mode are written.
+                                    if (DbOptionTypesIsModify(inextdbc.BaseControl))
                                     {
                                         Param_Num++;
                                         string ParameterNameStr = "@" + inextdbc.DataField + "_Para" + Param_Num.ToString();
@@ -309,7 +307,7 @@ namespace Zenrolor.Action.Default.SynchroData
                 {
                     // Only edit controls of the same source as the grid are filled, and the
                     // control now being looped over is excluded.
-                    if (dcbc.DbMCSource != null && dcbc.DbMCSource.DbMCKey == dg_db.DbMCKey
+                    if (dcbc.DbMCSource != null && dcbc.DbMCSource.DbMCKey == dg_db.DbMCSource.DbMCKey
                         && dcbc!=inextDbControl)
                     {
                         if (DbOptionTypesIsModify(dcbc.BaseControl))//如果数据可编辑
@@ -477,7 +475,7 @@ namespace Zenrolor.Action.Default.SynchroData
 
             foreach (DbMCSource dbs in GetAllDbMCSources())
             {
-                if (string.IsNullOrWhiteSpace(dbs.DesignSource) || string.IsNullOrWhiteSpace(dbs.DataTable.ToString()))
+                if (string.IsNullOrWhiteSpace(dbs.DesignSource) || string.IsNullOrWhiteSpace(dbs.DataTable))
                 { continue; }
                 string ConnStr = dbs.DesignSource;
                 string ConnDB = dbs.DataTable;

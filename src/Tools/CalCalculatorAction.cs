@@ -20,6 +20,7 @@ namespace Zenrolor.Action.Default.Tools
                 ProcessStartInfo processInfo = new ProcessStartInfo();
                 processInfo.FileName = "calc.exe";
                 System.Diagnostics.Process p = System.Diagnostics.Process.Start(processInfo);
+                if (p != null) { p.Dispose(); }
             }
             catch (Exception e)
             {

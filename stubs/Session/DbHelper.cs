@@ -67,7 +67,8 @@ namespace Zenrolor.Codd.Session
         }
 
         /// <summary>
-        /// Runs the command; a failure throws, and a batch is rolled back whole.
+        /// Runs the command; a failure throws, after a batch has been committed or rolled back as
+        /// SQL Server would.
         /// </summary>
         public int ExecuteNonQuery()
         {
@@ -78,18 +79,39 @@ namespace Zenrolor.Codd.Session
 
         void Execute(System.Action<SqliteCommand> run)
         {
-            bool batch;
-            string sql = Rewrite(CommandText, out batch);
+            bool batch, abort;
+            string sql = Rewrite(CommandText, out batch, out abort);
             SqliteConnection connection = kept ?? Open();
             try
             {
-                using (SqliteTransaction transaction = batch ? connection.BeginTransaction() : null)
-                using (SqliteCommand command = new SqliteCommand(sql, connection, transaction))
+                if (!batch)
                 {
-                    command.Parameters.AddRange(parameters.ToArray());
-                    run(command);
-                    if (transaction != null) { transaction.Commit(); }
+                    using (SqliteCommand command = new SqliteCommand(sql, connection))
+                    {
+                        command.Parameters.AddRange(parameters.ToArray());
+                        run(command);
+                    }
+                    return;
                 }
+                // A failed statement ends the batch only under XACT_ABORT; else the batch goes on,
+                // and the closing IF @@ERROR sees only whether its last statement failed.
+                SqliteException error = null, last = null;
+                using (SqliteTransaction transaction = connection.BeginTransaction())
+                {
+                    foreach (string statement in sql.Split(';'))
+                    {
+                        if (string.IsNullOrWhiteSpace(statement)) { continue; }
+                        using (SqliteCommand command = new SqliteCommand(statement, connection, transaction))
+                        {
+                            command.Parameters.AddRange(parameters.ToArray());
+                            try { run(command); last = null; }
+                            catch (SqliteException e) { error = last = e; }
+                        }
+                        if (last != null && abort) { break; }
+                    }
+                    if (last == null) { transaction.Commit(); }
+                }
+                if (error != null) { throw error; }
             }
             finally
             {
@@ -122,22 +144,24 @@ namespace Zenrolor.Codd.Session
         }
 
         /// <summary>
-        /// Rewrites the T-SQL that SQLite lacks; a BEGIN TRAN ... COMMIT TRAN batch comes back as
-        /// its statements, to run in one transaction.
+        /// Rewrites the T-SQL that SQLite lacks; a [SET XACT_ABORT ON] BEGIN TRAN ... COMMIT TRAN
+        /// batch comes back as its statements, to run in one transaction.
         /// </summary>
-        static string Rewrite(string sql, out bool batch)
+        static string Rewrite(string sql, out bool batch, out bool abort)
         {
             // server.database.dbo.table becomes database.table, and database.dbo.table database.table.
             sql = Regex.Replace(sql, @"(?:\[[^\]]*\]|\w+)\.((?:\[[^\]]*\]|\w+)\.)dbo\.", "$1", Options);
             sql = Regex.Replace(sql, @"\bdbo\.", string.Empty, Options);
             sql = Regex.Replace(sql, @"\bTRUNCATE\s+TABLE\s+(\S+)", ";DELETE FROM $1;", Options);
-            sql = Regex.Replace(sql, @"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\b", ";", Options);
+            // SET IDENTITY_INSERT is a statement that succeeds, as the closing IF @@ERROR sees it.
+            sql = Regex.Replace(sql, @"\bSET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\b", ";SELECT 0;", Options);
             sql = Regex.Replace(sql, @"\bIF\s+NOT\s+EXISTS\s*(\(.*\))\s*(INSERT\s+INTO\s+[^(]+\([^)]*\))\s*VALUES\s*\((.*)\)",
                 "$2 SELECT $3 WHERE NOT EXISTS$1", Options);
-            Match match = Regex.Match(sql, @"^\s*BEGIN\s+TRAN\b(.*)\bIF\s+@@ERROR\s*<>\s*0\s+ROLLBACK\s+TRAN\s+ELSE\s+COMMIT\s+TRAN\s*$", Options);
+            Match match = Regex.Match(sql, @"^\s*(SET\s+XACT_ABORT\s+ON\s+)?BEGIN\s+TRAN\b(.*)\bIF\s+@@ERROR\s*<>\s*0\s+ROLLBACK\s+TRAN\s+ELSE\s+COMMIT\s+TRAN\s*$", Options);
             batch = match.Success;
+            abort = match.Groups[1].Success;
             // T-SQL needs no separator between statements; SQLite does.
-            return batch ? Regex.Replace(match.Groups[1].Value, @"\bINSERT\s+INTO\b", ";$0", Options) : sql;
+            return batch ? Regex.Replace(match.Groups[2].Value, @"\bINSERT\s+INTO\b", ";$0", Options) : sql;
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Zenrolor.Action.Default.Purview
 
                 dbhelper.ClearParameter();
                 dbhelper.CommandType = CommandType.Text;
-                dbhelper.CommandText = sbSql.ToString(); ;
+                dbhelper.CommandText = sbSql.ToString();
                 // int.Parse throws on an ObjID that is not numeric. The catch below logs it, and
                 // the walk goes on to the next node.
                 dbhelper.AddParameter("@PurviewID", int.Parse(aPurview.ObjID));

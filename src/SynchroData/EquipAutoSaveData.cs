@@ -165,7 +165,7 @@ namespace Zenrolor.Action.Default.SynchroData
 
             Dictionary<string, object> data = new Dictionary<string, object>();
 
-            foreach (var item in (Dictionary<string, object>)(e.Data))
+            foreach (var item in e.Data)
             {
                 data.Add(item.Key, item.Value);
             }

@@ -15,8 +15,7 @@ namespace Zenrolor.Action.Default.Test
 
             this.LogDebug("业务测试...");
 
-            string closeMsg = this.Language(30);
-            this.ShowMsg(closeMsg, this.Language(1), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            this.ShowMsg(this.Language(30), this.Language(1), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
     }
 }

@@ -52,10 +52,10 @@ namespace Zenrolor.Action.Default.SynchroData
                     // treated as an error.
                     if (string.IsNullOrWhiteSpace(dbs.DesignSource) || string.IsNullOrWhiteSpace(dbs.DataTable))
                     { continue; }
-                    string ConnStr = dbs.DesignSource;
-                    string ConnDB = dbs.DataTable;
+                    string DesignSource = dbs.DesignSource;
+                    string TableName = dbs.DataTable;
 
-                    DbHelper dbHelper = NewDbHelper(ConnStr);
+                    DbHelper dbHelper = NewDbHelper(DesignSource);
                     // If no helper can be made for this connection string, this source is skipped
                     // and the loop goes on to the others.
                     if (dbHelper == null)
@@ -64,10 +64,10 @@ namespace Zenrolor.Action.Default.SynchroData
                     }
                     List<DbMCControl> DbMCControls = GetAllDbMCControls();
 
-                    DbMCControlDesignKeyConfig KeyC = new DbMCControlDesignKeyConfig();
+                    DbMCControlDesignKeyConfig KeyConfig = new DbMCControlDesignKeyConfig();
                     // Only controls bound to this connection and table's ObjID field supply the
                     // row key; each such control can issue its own UPDATE.
-                    List<DbMCControl> ModifyKeys = GetDbMCControlByKey(KeyC.ToString(ConnStr, ConnDB, "ObjID"));
+                    List<DbMCControl> ModifyKeys = GetDbMCControlByKey(KeyConfig.ToString(DesignSource, TableName, "ObjID"));
 
                     foreach (DbMCControl dbc in ModifyKeys)
                     {
@@ -83,42 +83,42 @@ namespace Zenrolor.Action.Default.SynchroData
                             // statement are not carried into this one.
                             dbHelper.ClearParameter();
                             dbHelper.CommandType = System.Data.CommandType.Text;
-                            StringBuilder SelectSQL = new StringBuilder();
+                            StringBuilder UpdateSQL = new StringBuilder();
                             // Oracle gets the bare table name; other providers get it wrapped in
                             // square brackets.
                             if (dbHelper.DbSession.ProviderFactory.GetType().FullName.Contains("OracleClientFactory"))
                             {
-                                SelectSQL.Append("UPDATE ").Append(ConnDB).Append(" SET ");
+                                UpdateSQL.Append("UPDATE ").Append(TableName).Append(" SET ");
                             }
                             else
                             {
-                                SelectSQL.Append("UPDATE [").Append(ConnDB).Append("] SET ");
+                                UpdateSQL.Append("UPDATE [").Append(TableName).Append("] SET ");
                             }
                             // Counts the SET columns and also makes each parameter name unique,
                             // e.g. Name_Para1, Code_Para2.
                             int Param_Num = 0;
-                            foreach (DbMCControl inextdbc in DbMCControls)
+                            foreach (DbMCControl fieldControl in DbMCControls)
                             {
                                 // Only fields of this source are written, and ObjID is left out
                                 // because it is the WHERE key.
-                                if (inextdbc.DbMCSource != null && inextdbc.DbMCSource.DbMCKey == dbs.DbMCKey
-                                    && !string.IsNullOrWhiteSpace(inextdbc.DataField)
-                                    && !inextdbc.DataField.Equals("ObjID", StringComparison.CurrentCultureIgnoreCase))
+                                if (fieldControl.DbMCSource != null && fieldControl.DbMCSource.DbMCKey == dbs.DbMCKey
+                                    && !string.IsNullOrWhiteSpace(fieldControl.DataField)
+                                    && !fieldControl.DataField.Equals("ObjID", StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     // Only field controls in a modify mode are written.
-                                    if (DbOptionTypesIsModify(inextdbc.BaseControl))
+                                    if (DbOptionTypesIsModify(fieldControl.BaseControl))
                                     {
                                         Param_Num++;
-                                        string ParameterNameStr = "@" + inextdbc.DataField + "_Para" + Param_Num.ToString();
+                                        string ParameterNameStr = "@" + fieldControl.DataField + "_Para" + Param_Num.ToString();
                                         // Oracle binds parameters with a colon prefix and the
                                         // other providers use @.
                                         if (dbHelper.DbSession.ProviderFactory.GetType().FullName.Contains("OracleClientFactory"))
                                         {
-                                            ParameterNameStr = ":" + inextdbc.DataField + "_Para" + Param_Num.ToString();
+                                            ParameterNameStr = ":" + fieldControl.DataField + "_Para" + Param_Num.ToString();
                                         }
-                                        SelectSQL.Append(inextdbc.DataField).Append("=").Append(ParameterNameStr).Append(",");
+                                        UpdateSQL.Append(fieldControl.DataField).Append("=").Append(ParameterNameStr).Append(",");
 
-                                        dbHelper.AddParameter(ParameterNameStr, inextdbc.BaseControl.MCValue);
+                                        dbHelper.AddParameter(ParameterNameStr, fieldControl.BaseControl.MCValue);
                                     }
                                 }
                             }
@@ -126,20 +126,20 @@ namespace Zenrolor.Action.Default.SynchroData
                             // Drops the trailing comma left by the SET loop; if no column was
                             // added this removes the space after SET instead, but that statement
                             // is then skipped below.
-                            SelectSQL.Remove(SelectSQL.Length - 1, 1);
+                            UpdateSQL.Remove(UpdateSQL.Length - 1, 1);
                             string ObjIDParameterName = "@ObjID_Para";
                             if (dbHelper.DbSession.ProviderFactory.GetType().FullName.Contains("OracleClientFactory"))
                             {
                                 ObjIDParameterName = ":ObjID_Para";
                             }
-                            SelectSQL.Append(" WHERE ObjID=").Append(ObjIDParameterName);
+                            UpdateSQL.Append(" WHERE ObjID=").Append(ObjIDParameterName);
                             dbHelper.AddParameter(ObjIDParameterName, ModifyObjIDValue);
 
                             // With no SET column there is nothing to update, so the statement is
                             // not run.
                             if (Param_Num == 0)
                             { continue; }
-                            dbHelper.CommandText = SelectSQL.ToString();
+                            dbHelper.CommandText = UpdateSQL.ToString();
                             dbHelper.ExecuteNonQuery();
 
                         }
@@ -246,7 +246,7 @@ namespace Zenrolor.Action.Default.SynchroData
             bool isFromDataGridView = false;
             List<DbMCControl> dbControls = GetAllDbMCControls();
 
-            foreach (DbMCControl inextDbControl in dbControls)
+            foreach (DbMCControl dbControl in dbControls)
             {
                 System.Windows.Forms.DataGridView dg = runtime.Sender as System.Windows.Forms.DataGridView;
                 DbMCControl dg_db = null;
@@ -256,10 +256,10 @@ namespace Zenrolor.Action.Default.SynchroData
                 }
                 if (isFromDataGridView == false)
                 {
-                    if (inextDbControl.BaseControl is System.Windows.Forms.DataGridView)
+                    if (dbControl.BaseControl is System.Windows.Forms.DataGridView)
                     {
-                        dg_db = inextDbControl;
-                        dg = inextDbControl.BaseControl as System.Windows.Forms.DataGridView;
+                        dg_db = dbControl;
+                        dg = dbControl.BaseControl as System.Windows.Forms.DataGridView;
                     }
                 }
                 // Controls that are not grids are skipped when the action was not raised by a
@@ -303,16 +303,16 @@ namespace Zenrolor.Action.Default.SynchroData
 
                 List<DbMCControl> builderControls = GetAllDbMCControls();
 
-                foreach (DbMCControl dcbc in builderControls)
+                foreach (DbMCControl editControl in builderControls)
                 {
                     // Only edit controls of the same source as the grid are filled, and the
                     // control now being looped over is excluded.
-                    if (dcbc.DbMCSource != null && dcbc.DbMCSource.DbMCKey == dg_db.DbMCSource.DbMCKey
-                        && dcbc!=inextDbControl)
+                    if (editControl.DbMCSource != null && editControl.DbMCSource.DbMCKey == dg_db.DbMCSource.DbMCKey
+                        && editControl!=dbControl)
                     {
-                        if (DbOptionTypesIsModify(dcbc.BaseControl))//如果数据可编辑
+                        if (DbOptionTypesIsModify(editControl.BaseControl))//如果数据可编辑
                         {
-                            if (!string.IsNullOrWhiteSpace(dcbc.DataField))
+                            if (!string.IsNullOrWhiteSpace(editControl.DataField))
                             {
                                 try
                                 {
@@ -321,9 +321,9 @@ namespace Zenrolor.Action.Default.SynchroData
                                         // A control is matched to a column by DataPropertyName
                                         // equal to the control's DataField; columns with no
                                         // matching field leave the control unchanged.
-                                        if (col.DataPropertyName == dcbc.DataField)
+                                        if (col.DataPropertyName == editControl.DataField)
                                         {
-                                            dcbc.BaseControl.MCValue = selectedRow.Cells[col.Index].Value;
+                                            editControl.BaseControl.MCValue = selectedRow.Cells[col.Index].Value;
                                             break;
                                         }
                                     }
@@ -477,10 +477,9 @@ namespace Zenrolor.Action.Default.SynchroData
             {
                 if (string.IsNullOrWhiteSpace(dbs.DesignSource) || string.IsNullOrWhiteSpace(dbs.DataTable))
                 { continue; }
-                string ConnStr = dbs.DesignSource;
-                string ConnDB = dbs.DataTable;
+                string DesignSource = dbs.DesignSource;
 
-                DbHelper dbHelper = NewDbHelper(ConnStr);
+                DbHelper dbHelper = NewDbHelper(DesignSource);
                 if (dbHelper == null)
                 {
                     continue;

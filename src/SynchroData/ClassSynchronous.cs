@@ -64,7 +64,7 @@ namespace Zenrolor.Action.Default.SynchroData
             destDbHelper.ClearParameter();
             // Rows are truncated before insert so that old local rows cannot collide with server
             // ObjIDs. IDENTITY_INSERT must be on to write explicit ObjID values.
-            StringBuilder strSqlsql = new StringBuilder("set xact_abort on Begin tran " +
+            StringBuilder batchSql = new StringBuilder("set xact_abort on Begin tran " +
                                       "truncate table PptClass " +
                                       "set IDENTITY_INSERT PPTCLASS on ");
             // Each row gets its own numbered parameters, so three rows give @ObjID0 through
@@ -72,17 +72,17 @@ namespace Zenrolor.Action.Default.SynchroData
             // linearly with the server table.
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                strSqlsql.AppendFormat("insert into PptClass (ObjID, ClassName, UseFlag) values (@ObjID{0},@ClassName{0},@UseFlag{0}) ", i);
+                batchSql.AppendFormat("insert into PptClass (ObjID, ClassName, UseFlag) values (@ObjID{0},@ClassName{0},@UseFlag{0}) ", i);
                 destDbHelper.AddParameter("@ObjID" + i.ToString(), dt.Rows[i]["ObjID"].ToString());
                 destDbHelper.AddParameter("@ClassName" + i.ToString(), dt.Rows[i]["ClassName"].ToString());
                 destDbHelper.AddParameter("@UseFlag" + i.ToString(), dt.Rows[i]["UseFlag"].ToString());
             }
             // XACT_ABORT rolls the whole batch back as soon as any statement fails. With zero server
             // rows the batch still truncates and commits an empty table.
-            strSqlsql.Append(" set IDENTITY_INSERT PPTCLASS OFF; if @@ERROR<>0 rollback tran else commit tran");
+            batchSql.Append(" set IDENTITY_INSERT PPTCLASS OFF; if @@ERROR<>0 rollback tran else commit tran");
 
             destDbHelper.CommandType = CommandType.Text;
-            destDbHelper.CommandText = strSqlsql.ToString();
+            destDbHelper.CommandText = batchSql.ToString();
             destDbHelper.ExecuteNonQuery();
 
             this.ShowMsg(this.Language(20));

@@ -62,24 +62,24 @@ namespace Zenrolor.Action.Default.SynchroData
             destDbHelper.ClearParameter();
             // Truncating before inserting avoids ObjID collisions with local rows. IDENTITY_INSERT
             // is needed because the server ObjID values are written explicitly.
-            StringBuilder strSqlsql = new StringBuilder("set xact_abort on Begin tran " +
+            StringBuilder batchSql = new StringBuilder("set xact_abort on Begin tran " +
                                       "truncate table PptShift " +
                                       "set IDENTITY_INSERT PptShift on ");
             // Parameter names carry the row index, so row 2 uses @ObjID2, @ShiftName2 and
             // @UseFlag2. The command therefore holds three parameters per server row.
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                strSqlsql.AppendFormat("insert into PptShift (ObjID, ShiftName, UseFlag) values (@ObjID{0},@ShiftName{0},@UseFlag{0}) ", i);
+                batchSql.AppendFormat("insert into PptShift (ObjID, ShiftName, UseFlag) values (@ObjID{0},@ShiftName{0},@UseFlag{0}) ", i);
                 destDbHelper.AddParameter("@ObjID" + i.ToString(), dt.Rows[i]["ObjID"].ToString());
                 destDbHelper.AddParameter("@ShiftName" + i.ToString(), dt.Rows[i]["ShiftName"].ToString());
                 destDbHelper.AddParameter("@UseFlag" + i.ToString(), dt.Rows[i]["UseFlag"].ToString());
             }
             // XACT_ABORT rolls the whole batch back as soon as any statement fails. An empty server
             // table leaves the local table empty after commit.
-            strSqlsql.Append(" set IDENTITY_INSERT PptShift OFF; if @@ERROR<>0 rollback tran else commit tran");
+            batchSql.Append(" set IDENTITY_INSERT PptShift OFF; if @@ERROR<>0 rollback tran else commit tran");
 
             destDbHelper.CommandType = CommandType.Text;
-            destDbHelper.CommandText = strSqlsql.ToString();
+            destDbHelper.CommandText = batchSql.ToString();
             destDbHelper.ExecuteNonQuery();
 
             this.ShowMsg(this.Language(20));

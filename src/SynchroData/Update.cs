@@ -56,7 +56,7 @@ namespace Zenrolor.Action.Default.SynchroData
                     string TableName = dbs.DataTable;
 
                     DbHelper dbHelper = NewDbHelper(DesignSource);
-                    // If no helper can be made for this connection string, this source is skipped
+                    // If no helper can be made for this design source, this source is skipped
                     // and the loop goes on to the others.
                     if (dbHelper == null)
                     {
